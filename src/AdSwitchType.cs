@@ -1,0 +1,8 @@
+/// <summary>
+/// Two ways to choose between ad sources.
+/// </summary>
+public enum AdSwitchType
+{
+	Ratio,
+	Rotate,
+}

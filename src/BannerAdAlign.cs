@@ -1,0 +1,12 @@
+/// <summary>
+/// Screen positions for banner ads.
+/// </summary>
+public enum BannerAdAlign
+{
+	TopLeft,
+	TopCenter,
+	TopRight,
+	BottomLeft,
+	BottomCenter,
+	BottomRight
+}
