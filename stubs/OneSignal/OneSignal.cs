@@ -1,0 +1,5 @@
+// Stand-in for the push service plug-in: only the log level enum that OneSignalPlatform names.
+public class OneSignal
+{
+	public enum LOG_LEVEL { NONE, FATAL, ERROR, WARN, INFO, DEBUG, VERBOSE }
+}
