@@ -23,7 +23,7 @@ public class EventScene : MonoBehaviour
 	{
 		talentData = TalentData.GetData ();
 
-		if (talentData.CurrentPage == TalentData.Page.Normal) {
+		if (talentData.CurrentPage == TalentData.Page.Event) {
 			AssetBundleManager.CheckLoaded (GetType (), "ui_event", talentData.Id);
 		} else {
 			AssetBundleManager.CheckLoaded (GetType (), "ui_event", "ui_common", talentData.Id);
@@ -143,7 +143,7 @@ public class EventScene : MonoBehaviour
 			View.TalentImage = instance.GetComponent<TalentImage> ();
 
 			// Normal pages use the Zoom1 and Zoom2 framings; other pages shift down one level.
-			if (talentData.CurrentPage == TalentData.Page.Normal) {
+			if (talentData.CurrentPage == TalentData.Page.Event) {
 				View.TalentImage.NormalPosition = talentData.Zoom1Position.vec2;
 				View.TalentImage.NormalScale = talentData.Zoom1Position.scale;
 				View.TalentImage.ZoomPosition = talentData.Zoom2Position.vec2;
@@ -263,7 +263,7 @@ public class EventScene : MonoBehaviour
 		View.EventSystem.enabled = false;
 
 		//クリア
-		if (talentData.CurrentPage == TalentData.Page.Normal && talentData.CurrentEventNumber == 13) {
+		if (talentData.CurrentPage == TalentData.Page.Event && talentData.CurrentEventNumber == 13) {
 			clearStage ();
 		} else {
 			//通常
@@ -272,7 +272,7 @@ public class EventScene : MonoBehaviour
 			float fadeTime = EventScriptData.GetFadeTime (talentData);
 			Color fadeColor = EventScriptData.GetFadeColor (talentData);
 
-			if (talentData.CurrentPage == TalentData.Page.Normal) {
+			if (talentData.CurrentPage == TalentData.Page.Event) {
 				talentData.EventFinishFlag = true;
 			}
 
