@@ -31,7 +31,7 @@ namespace UnityEngine
     public static class Application
     {
         public static string persistentDataPath { get; set; } = "save";
-        public static string bundleIdentifier { get; set; } = "com.example.idolgetter";
+        public static string bundleIdentifier { get; set; } = "com.example.game";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }

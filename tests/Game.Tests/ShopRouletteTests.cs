@@ -71,16 +71,17 @@ public class ShopRouletteTests : GameTest
 	public void PurchasesGrantTicketsPerProductUnknownStaysPendingForgedReceiptGrantsNothing ()
 	{
 		// Paid purchases with receipts the store issued, held back from the game to hand over here.
-		var ids = new[] { "1", "2dc", "5", "5dc", "12", "12dc", "30", "30dc", "100" };
+		var ids = new[] { IAPManager.IDs.FeverTicket_1, IAPManager.IDs.FeverTicket_2_DC, IAPManager.IDs.FeverTicket_5, IAPManager.IDs.FeverTicket_5_DC,
+			IAPManager.IDs.FeverTicket_12, IAPManager.IDs.FeverTicket_12_DC, IAPManager.IDs.FeverTicket_30, IAPManager.IDs.FeverTicket_30_DC, IAPManager.IDs.FeverTicket_1 + "00" };
 		var builder = ConfigurationBuilder.Instance (StandardPurchasingModule.Instance ());
 		foreach (var id in ids)
-			builder.AddProduct ("jp.garlaren.idolgetter.feverticket" + id, ProductType.Consumable);
+			builder.AddProduct (id, ProductType.Consumable);
 		var listener = new Listener ();
 		UnityPurchasing.Initialize (listener, builder);
 		Run (0.05f);
 		foreach (var id in ids) {
 			StandInStore.PayNextPurchase ();
-			listener.Store.InitiatePurchase ("jp.garlaren.idolgetter.feverticket" + id);
+			listener.Store.InitiatePurchase (id);
 		}
 		Run (0.05f);
 		IAPManager.Initialize ();
