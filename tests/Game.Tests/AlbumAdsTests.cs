@@ -62,8 +62,6 @@ public class AlbumAdsTests : GameTest
 
 	static ReviewManager.ReviewStatus.Status Review => DataSerializer.GetData (DataKeys.ReviewStatus.ToString (), new ReviewManager.ReviewStatus ()).State;
 
-	static int FreeTickets => DataSerializer.GetData (DataKeys.NumberOfFeverTicketFree.ToString (), 0);
-
 	[Fact]
 	public void ReviewRequestGrantsATicketAndOpensTheStorePage ()
 	{
@@ -71,7 +69,7 @@ public class AlbumAdsTests : GameTest
 		Assert.Equal ("レビューのお願い", TextOf ("DialogScene/TitleText"));
 		Tap ("PositiveButton");
 		Run (Dt);
-		Assert.Equal (1, FreeTickets);
+		Assert.Equal (1, Count (DataKeys.NumberOfFeverTicketFree));
 		Assert.Contains ("OpenURL: https://play.google.com/store/apps/details?id=", Log);
 		Assert.Equal ("チケットプレゼント", TextOf ("DialogScene/TitleText"));
 		Assert.Equal (ReviewManager.ReviewStatus.Status.Finished, Review);
@@ -84,7 +82,7 @@ public class AlbumAdsTests : GameTest
 		Tap ("DialogScene/CloseButton");
 		Run (Dt);
 		Assert.Equal (ReviewManager.ReviewStatus.Status.Finished, Review);
-		Assert.Equal (0, FreeTickets);
+		Assert.Equal (0, Count (DataKeys.NumberOfFeverTicketFree));
 		Assert.DoesNotContain ("OpenURL", Log);
 		EnginePlayer.Quit ();
 		Boot ();

@@ -27,8 +27,6 @@ public class EventStageTests : GameTest
 
 	static RectTransform Framing => (RectTransform)Find ("TalentImage(Clone)/rectTransform").transform;
 
-	static bool On (string path) => Find (path).GetComponent<Button> ().interactable;
-
 	static string ButtonWith (string caption) => TextOf ("SelectButtonLeftText") == caption ? "SelectButtonLeft" : "SelectButtonRight";
 
 	[Fact]

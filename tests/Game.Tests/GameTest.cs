@@ -53,6 +53,10 @@ public abstract class GameTest : IDisposable
 
 	protected static string TextOf (string path) => Find (path).GetComponent<Text> ().text;
 
+	protected static bool On (string path) => Find (path).GetComponent<Button> ().interactable;
+
+	protected static int Count (DataKeys key) => DataSerializer.GetData (key.ToString (), 0);
+
 	protected static T FindScene<T> () where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T> ();
 
 	/// <summary>Starts the program as the player does and runs the given seconds.</summary>

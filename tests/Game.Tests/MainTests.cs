@@ -7,8 +7,6 @@ public abstract class MainScreenTest : GameTest
 {
 	protected const string Normal = "HeartsRT/Image_HeartNormal(Clone)", Gold = "HeartsRT/Image_HeartFever(Clone)";
 
-	protected static bool On (string path) => Find (path).GetComponent<Button> ().interactable;
-
 	protected static void MakeHeart ()
 	{
 		Tap ("HeartButton");
@@ -28,8 +26,6 @@ public abstract class MainScreenTest : GameTest
 		main.Model.CurrentTicks.Value -= (long)(seconds * TimeSpan.TicksPerSecond);
 		Run (Dt);
 	}
-
-	protected static int Tickets (DataKeys key) => DataSerializer.GetData (key.ToString (), 0);
 }
 
 public class MainTests : MainScreenTest
@@ -140,8 +136,8 @@ public class MainTests : MainScreenTest
 		Tap ("UseButton");
 		Run (Dt);
 		Assert.Null (FindScene<UseTicketDialogScene> ());
-		Assert.Equal (0, Tickets (DataKeys.NumberOfFeverTicketFree));
-		Assert.Equal (1, Tickets (DataKeys.NumberOfFeverTicketPurchase));
+		Assert.Equal (0, Count (DataKeys.NumberOfFeverTicketFree));
+		Assert.Equal (1, Count (DataKeys.NumberOfFeverTicketPurchase));
 		Assert.Equal (30, main.Model.FeverRemainingSec.Value);
 		Assert.True (main.Model.IsFever.Value);
 		Assert.False (On ("FeverButton"));

@@ -11,8 +11,6 @@ public class ShopRouletteTests : GameTest
 {
 	static string RowText (int n, string field) => Find ("TicketRow(Clone)/" + field, n).GetComponent<Text> ().text;
 
-	static int Count (DataKeys key) => DataSerializer.GetData (key.ToString (), 0);
-
 	static Dictionary<string, T> Dict<T> (DataKeys key) => DataSerializer.GetData (key.ToString (), new Dictionary<string, T> ());
 
 	static void OpenShop ()
