@@ -16,8 +16,8 @@ namespace UniRx.Triggers
             ? System.Reactive.Linq.Observable.Return(Unit.Default)
             : Trigger<ObservableDestroyTrigger>(component).OnDestroyAsObservable();
 
-        static T Trigger<T>(Component component) where T : Component, new() =>
-            component.GetComponent<T>() ?? component.gameObject.AddComponent<T>();
+        // The engine's GetComponent adds the trigger when the object has none.
+        static T Trigger<T>(Component component) where T : Component => component.GetComponent<T>();
     }
 
     public class ObservableUpdateTrigger : MonoBehaviour
