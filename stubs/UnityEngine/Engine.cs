@@ -96,6 +96,9 @@ namespace UnityEngine
         internal static List<GameObject> AllObjects() =>
             LoadedScenes.SelectMany(s => s.roots.ToArray()).SelectMany(Tree).ToList();
 
+        internal static List<MonoBehaviour> Behaviours() =>
+            AllObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+
         internal static T FindObjectOfType<T>() where T : Object
         {
             foreach (var g in AllObjects())
@@ -336,7 +339,7 @@ namespace UnityEngine
             Time.deltaTime = dt;
             Time.time += dt;
             Time.realtimeSinceStartup += dt;
-            var behaviours = AllObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            var behaviours = Behaviours();
             foreach (var b in behaviours) if (!b.started && Live(b)) { b.started = true; Send(b, "Start"); }
             foreach (var b in behaviours) if (b.started && Live(b)) Send(b, "Update");
             foreach (var c in coroutines.ToArray())
@@ -501,7 +504,7 @@ namespace UnityEngine
 
         public static void Pause(bool paused)
         {
-            foreach (var b in Engine.AllObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            foreach (var b in Engine.Behaviours())
                 if (b.awakened && !b.destroyed) Engine.Send(b, "OnApplicationPause", paused);
         }
 
