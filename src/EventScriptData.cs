@@ -126,7 +126,7 @@ public class EventScriptData : ScriptData
 			lineData.BackgroundImageName = strArray[3].Trim();
 		}
         /// 選択肢データがあるかどうか？
-        if (5 < strArray.Length && strArray[4].Trim().Length > 0)
+        if (8 <= strArray.Length && strArray[4].Trim().Length > 0)
         {
             lineData.SelectDataGood = new SelectData();
             lineData.SelectDataBad = new SelectData();

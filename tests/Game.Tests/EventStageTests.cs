@@ -189,7 +189,7 @@ public class EventStageTests : GameTest
 			File.Copy (Path.Combine (AppContext.BaseDirectory, "Resources", "talent01", "TalentProperties.json"), Path.Combine (dir, "TalentProperties.json"), true);
 			File.WriteAllText (Path.Combine (dir, "Event", "event02.txt"), "skipped,not this number\n");
 			File.WriteAllText (Path.Combine (dir, "Event", "event01.txt"),
-				" A , Hello ,Plain/Sad,bg_a\r\n\r\n   \nB,Two,plain/sad/ZOOM,bg_b\nC,Three,shy\nD,Four,idle/shy/far,bg_c, good , yes ,bad,no\n");
+				" A , Hello ,Plain/Sad,bg_a\r\n\r\n   \nB,Two,plain/sad/ZOOM,bg_b\nC,Three,shy\nD,Four,idle/shy/far,bg_c, good , yes ,bad,no\nE,Five,idle,bg_d,half,choice\n");
 			var script = new EventScriptData (id);
 			Assert.Null (script.CurrentLine ());
 			var a = script.NextLine ();
@@ -208,8 +208,11 @@ public class EventStageTests : GameTest
 			Assert.False (d.Zoom);
 			Assert.Equal (new[] { " good ", " yes ", "bad", "no" },
 				new[] { d.SelectDataGood.Caption, d.SelectDataGood.ReAction, d.SelectDataBad.Caption, d.SelectDataBad.ReAction });
+			// A choice needs all four of its fields; with fewer the line has none.
+			var e = script.NextLine ();
+			Assert.Equal (("Five", null), (e.Text, e.SelectDataGood));
 			Assert.Null (script.NextLine ());
-			Assert.Same (d, script.CurrentLine ());
+			Assert.Same (e, script.CurrentLine ());
 		} finally {
 			Directory.Delete (dir, true);
 		}
