@@ -101,7 +101,7 @@ public class MainScene : MonoBehaviour
 
     private void OnApplicationPause(bool pauseStatus)
     {
-        if (pauseStatus)
+        if (pauseStatus && initialized)
         {
             talentData.TvViewingPercent = Model.TvViewingPercent.Value;
             DataSerializer.SetData(DataKeys.MainModel.ToString(), Model, true);

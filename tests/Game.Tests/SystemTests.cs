@@ -42,6 +42,14 @@ public class SystemTests : GameTest
 		Tap ("FeverButton");
 		Run (Dt);
 		Assert.Equal ("2", TextOf ("HasTicketText"));
+		// A pause while the main screen is on its way to an event leaves the saved game as it was.
+		EnginePlayer.Quit ();
+		TalentData.GetData ().CurrentPage = TalentData.Page.Event;
+		SceneManager.LoadScene ("MainScene");
+		EnginePlayer.Frame (Dt);
+		EnginePlayer.Frame (Dt);
+		EnginePlayer.Pause (true);
+		Assert.Equal ((990, 300), (DataSerializer.GetData<MainModel> (DataKeys.MainModel.ToString ()).BudgetPercent.Value, TalentData.GetData ().TvViewingPercent));
 	}
 
 	[Fact]
