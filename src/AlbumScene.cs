@@ -51,6 +51,9 @@ public class AlbumScene : MonoBehaviour
 				"ui_common"
 			},
 			() => {
+				// The album may have been closed before its bundles arrived.
+				if (this == null)
+					return;
 				View.LoadingPanelGO.SetActive (false);
 				View.BodyRT.gameObject.SetActive (true);
 				AssetBundleImage.RefreshAllImage ();

@@ -33,6 +33,9 @@ public class PhotoScene : MonoBehaviour
 
 		AssetBundleManager.StartLoad(Param.PhotoName, () =>
 		{
+			// The viewer may have been closed, and Param cleared, before the photo arrived.
+			if (this == null)
+				return;
 			View.LoadingPanelRT.gameObject.SetActive(false);
 			View.PhotoImage.gameObject.SetActive(true);
 			View.PhotoImage.SetImage(Param.PhotoName, Param.PhotoName, false);

@@ -63,6 +63,9 @@ public class RouletteScene : MonoBehaviour
 
 		AssetBundleManager.StartLoad(new string[] { "ui_roulette", "ui_common", "photos_sm" }, () =>
 		{
+			// The roulette may have been closed before its bundles arrived.
+			if (this == null)
+				return;
 			this.View.LoadingPanelGO.SetActive(false);
 			this.View.BodyRT.gameObject.SetActive(true);
 			AssetBundleImage.RefreshAllImage();

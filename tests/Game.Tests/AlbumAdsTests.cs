@@ -37,6 +37,21 @@ public class AlbumAdsTests : GameTest
 		Run (1);
 		Assert.Null (FindScene<RouletteScene> ());
 		Assert.True (Find ("MainScene/EventSystem").GetComponent<EventSystem> ().enabled);
+		// Closed before its bundle arrives, the album leaves the main screen on when it does.
+		BundleTable ("assetBundleDict").Remove ("ui_album");
+		var root = WWW.ServerRoot;
+		WWW.ServerRoot = root + "-down";
+		try {
+			Tap ("AlbumButton");
+			Run (1);
+			Tap ("AlbumScene/CloseButton");
+			Run (1);
+		} finally {
+			WWW.ServerRoot = root;
+		}
+		Run (1);
+		Assert.Null (FindScene<AlbumScene> ());
+		Assert.True (FindScene<MainScene> ().gameObject.activeSelf);
 	}
 
 	[Fact]

@@ -21,7 +21,7 @@ public abstract class GameTest : IDisposable
 		EnginePlayer.Quit ();
 		// The game's statics outlive a quit: what a new start of the program would have fresh.
 		foreach (var name in new[] { "assetBundleDict", "assetBundleLoadingDict" })
-			((IDictionary) typeof(AssetBundleManager).GetField (name, BindingFlags.NonPublic | BindingFlags.Static).GetValue (null)).Clear ();
+			BundleTable (name).Clear ();
 		typeof(AudioManager).GetField ("currentBgm", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 		typeof(ReviewManager).GetField ("enableReviewDialog", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, false);
 		AdSwitcherInterstitial.VideoAvailable = true;
@@ -36,6 +36,10 @@ public abstract class GameTest : IDisposable
 	}
 
 	protected string Log => log.ToString ();
+
+	/// <summary>AssetBundleManager's table of the loaded bundles, or of the loads running.</summary>
+	protected static IDictionary BundleTable (string name) =>
+		(IDictionary) typeof(AssetBundleManager).GetField (name, BindingFlags.NonPublic | BindingFlags.Static).GetValue (null);
 
 	protected static void Run (float seconds)
 	{
