@@ -25,6 +25,7 @@ public class AdDialogScene : MonoBehaviour
 	{
 		if (!AssetBundleManager.IsLoaded ("ui_common")) {
 			SceneManager.UnloadSceneAsync (this.GetType ().Name);
+			return;
 		}
 
 		// Converts the banner height from screen pixels to canvas units so the panel sits clear of

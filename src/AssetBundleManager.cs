@@ -93,7 +93,10 @@ public static class AssetBundleManager
 					break;
 				}
 				else
+				{
+					www.Dispose();
 					yield return null;
+				}
 			}
 
 			// Removed from the loading table before callbacks run, so a callback that asks

@@ -24,7 +24,7 @@ public class AudioManager : MonoBehaviour
 
 	/// <summary>
 	/// Calling it again replaces the old object and both sources; BGM and SE volume and mute
-	/// settings are reset.
+	/// settings are reset, and the next PlayBGM plays even the track that was playing.
 	/// </summary>
 	public static void Initialize()
 	{
@@ -33,6 +33,7 @@ public class AudioManager : MonoBehaviour
 			Destroy (go);
 			go = null;
 		}
+		currentBgm = null;
 
 		go = new GameObject ("~AudioManager");
 		// The only listener is added here, so scenes should not carry their own.

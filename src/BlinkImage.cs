@@ -81,6 +81,7 @@ public class BlinkImage : MonoBehaviour
 	public void StartBlink (Action callback = null)
 	{
 		isStarted = true;
+		duration = 0;
 		blinkFinishCallback = callback;
 	}
 }

@@ -511,7 +511,7 @@ public class MainScene : MonoBehaviour
         Vector2 viewportPoint = rt.anchoredPosition;
         viewportPoint.y += View.PanelRT.offsetMin.y / 2;
 
-        Vector2 canvasSize = new Vector2(View.PanelRT.rect.width, View.PanelRT.rect.height + View.PanelRT.offsetMax.y);
+        Vector2 canvasSize = new Vector2(View.PanelRT.rect.width, View.PanelRT.rect.height + View.PanelRT.offsetMin.y);
         viewportPoint.x += canvasSize.x * 0.5f;
         viewportPoint.y += canvasSize.y * 0.5f;
 

@@ -96,11 +96,11 @@ public class PurchaceItem : MonoBehaviour
 		else 
 		{
 			// Metadata may not be loaded yet; this retries once a second with no limit until it
-			// appears.
+			// appears or the row is destroyed.
 			Observable.Timer(TimeSpan.FromSeconds(1.0)).Subscribe(_ => 
 			{
 				this.displayPrice();	
-			});
+			}).AddTo(this);
 		}
 	}
 }

@@ -459,7 +459,8 @@ public class SwipeablePanel : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
         }
         coroutine = StartCoroutine(easingCoroutine(swipeGroup.anchoredPosition, toPos, duration, (vec2, end) =>
         {
-            coroutine = null;
+            if (end)
+                coroutine = null;
             updateHandler(vec2, end);
         }));
     }

@@ -81,7 +81,7 @@ public class TalentImage : MonoBehaviour {
     {
         Change(BodyType, FaceType, zoom);
 
-        zoomOut();
+        Zoom = false;
     }
 
     public void Change(BodyTypes bodyType, FaceTypes faceType, bool zoom)

@@ -1,4 +1,4 @@
-// Stand-in for UniRx's Observable: the operators the game calls, handed on to System.Reactive, timed in frames.
+// Stand-in for UniRx's Observable: the operators the game calls, handed on to System.Reactive, timed in frames; and AddTo.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -29,5 +29,15 @@ namespace UniRx
             operation.completed += done;
             return () => operation.completed -= done;
         });
+    }
+
+    public static class DisposableExtensions
+    {
+        // Disposes the subscription when the component's object is destroyed.
+        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
+        {
+            Triggers.ObservableTriggerExtensions.OnDestroyAsObservable(component).Subscribe(_ => disposable.Dispose());
+            return disposable;
+        }
     }
 }

@@ -110,6 +110,7 @@ namespace UnityEngine
         public string error { get; }
         public AssetBundle assetBundle { get; }
         public override bool keepWaiting => !isDone;
+        public void Dispose() { }
     }
 
     public static class Caching

@@ -22,7 +22,6 @@ public abstract class GameTest : IDisposable
 		// The game's statics outlive a quit: what a new start of the program would have fresh.
 		foreach (var name in new[] { "assetBundleDict", "assetBundleLoadingDict" })
 			BundleTable (name).Clear ();
-		typeof(AudioManager).GetField ("currentBgm", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 		typeof(ReviewManager).GetField ("enableReviewDialog", BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, false);
 		AdSwitcherInterstitial.VideoAvailable = true;
 		Application.persistentDataPath = Path.Combine (Path.GetTempPath (), "game-tests", Guid.NewGuid ().ToString ("N"));
