@@ -263,7 +263,7 @@ public class EventScene : MonoBehaviour
 		View.EventSystem.enabled = false;
 
 		//クリア
-		if (talentData.CurrentPage == TalentData.Page.Event && talentData.CurrentEventNumber == 13) {
+		if (talentData.CurrentPage == TalentData.Page.Event && talentData.CurrentEventNumber == Constants.MaxEventNumber) {
 			clearStage ();
 		} else {
 			//通常

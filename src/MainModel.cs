@@ -22,7 +22,7 @@ public class MainModel
   /// <summary>
   /// 予算度
   /// </summary>
-  public IntReactiveProperty BudgetPercent = new IntReactiveProperty (1000);
+  public IntReactiveProperty BudgetPercent = new IntReactiveProperty (Constants.PercentValueMax);
 
   /// <summary>
   /// 視聴率

@@ -127,12 +127,12 @@ public class MainScene : MonoBehaviour
             // Ticks are 100 ns units, so 10000000 ticks is one second. The countdown only moves
             // once a whole second has passed. Elapsed time is measured from the wall clock, not
             // frame time, so gaps between frames are still counted.
-            if (DateTime.UtcNow.Ticks - Model.CurrentTicks.Value > 10000000)
+            if (DateTime.UtcNow.Ticks - Model.CurrentTicks.Value > TimeSpan.TicksPerSecond)
             {
                 var ticks = DateTime.UtcNow.Ticks;
                 // Whole seconds only. The leftover fraction is dropped when CurrentTicks is reset,
                 // so up to just under a second can be lost on each step.
-                var diffSec = (int)((ticks - Model.CurrentTicks.Value) / 10000000);
+                var diffSec = (int)((ticks - Model.CurrentTicks.Value) / TimeSpan.TicksPerSecond);
 
                 Model.RemainingSec.Value = Mathf.Max(0, Model.RemainingSec.Value - diffSec);
 
@@ -140,7 +140,7 @@ public class MainScene : MonoBehaviour
                 // 150 seconds remaining gives 1000 - ceil(100) = 900. Setting BudgetPercent runs
                 // its subscriber, which recomputes RemainingSec and CurrentTicks from the new
                 // percent.
-                Model.BudgetPercent.Value = 1000 - Mathf.CeilToInt(Model.RemainingSec.Value / 15f * 10f);
+                Model.BudgetPercent.Value = Constants.PercentValueMax - Mathf.CeilToInt(Model.RemainingSec.Value / Constants.BudgetRecoverySec * Constants.BudgetReduceUnit);
 
                 Model.CurrentTicks.Value = ticks;
             }
@@ -158,9 +158,9 @@ public class MainScene : MonoBehaviour
         // During fever, a gold heart is spawned about three times per second until 50 hearts are
         // on screen.
         this.UpdateAsObservable()
-            .Buffer(TimeSpan.FromSeconds(0.33f))
+            .Buffer(TimeSpan.FromSeconds(Constants.CreateHeartIntarvalInFever))
             .Where(_ => !stopTimer)
-            .Where(_ => Model.IsFever.Value && Model.NumberOfHeart.Value < 50)
+            .Where(_ => Model.IsFever.Value && Model.NumberOfHeart.Value < Constants.HeartLimit)
             .Subscribe(_ => createHeart());
 
         this.UpdateAsObservable()
@@ -168,7 +168,7 @@ public class MainScene : MonoBehaviour
             .Where(_ => !stopTimer)
             .Where(_ => AdSwitcher.NativeDialogAd.IsLoaded())
             .Where(_ => !SceneManager.GetSceneByName(typeof(AdDialogScene).Name).isLoaded)
-            .Where(_ => ++tmpWaitTimeForAd >= 60)
+            .Where(_ => ++tmpWaitTimeForAd >= Constants.InterstitialAdIntervalSec)
             .Subscribe(_ =>
             {
                 tmpWaitTimeForAd = 0;
@@ -198,7 +198,7 @@ public class MainScene : MonoBehaviour
 
         // When the budget is too low, every tap opens the recovery dialog; the spend path below
         // needs a budget of at least 10.
-        View.HeartButton.OnClickAsObservable().Where(_ => Model.BudgetPercent.Value < 10).Subscribe(_ =>
+        View.HeartButton.OnClickAsObservable().Where(_ => Model.BudgetPercent.Value < Constants.BudgetReduceUnit).Subscribe(_ =>
         {
             showRecoveryDialog("予算がありません");
         });
@@ -206,13 +206,12 @@ public class MainScene : MonoBehaviour
         // Buffer(2) groups taps in pairs, so one heart is made for every two taps. The budget
         // check is made when the second tap of the pair arrives.
         View.HeartButton.OnClickAsObservable()
-            .Buffer(2)
-            .Where(_ => Model.BudgetPercent.Value >= 10)
+            .Buffer(Constants.HeartTapBuffer)
+            .Where(_ => Model.BudgetPercent.Value >= Constants.BudgetReduceUnit)
             .Subscribe(_ =>
             {
                 createHeart();
-                const int MINUS_VALUE = 10;
-                Model.BudgetPercent.Value = Mathf.Max(Model.BudgetPercent.Value - MINUS_VALUE, 0);
+                Model.BudgetPercent.Value = Mathf.Max(Model.BudgetPercent.Value - Constants.BudgetReduceUnit, 0);
                 AudioManager.PlaySE(new AssetBundleManager.AssetBundleNameSet("ui_main", "se_appearance_heart"));
                 tmpWaitTimeForAd = 0;
             });
@@ -228,7 +227,7 @@ public class MainScene : MonoBehaviour
                     var scene = FindObjectOfType<UseTicketDialogScene>();
                     // Using a ticket starts 30 seconds of fever. IsFever follows FeverRemainingSec
                     // through its subscriber.
-                    scene.SetUseTicketAction(() => Model.FeverRemainingSec.Value = 30);
+                    scene.SetUseTicketAction(() => Model.FeverRemainingSec.Value = Constants.FeverTimeDurationSec);
                     scene.OnDestroyAsObservable().Subscribe(___ => stopTimer = false);
                 });
             tmpWaitTimeForAd = 0;
@@ -279,23 +278,23 @@ public class MainScene : MonoBehaviour
         Model.BudgetPercent.Subscribe(percent =>
         {
             // Shown as a whole percent of the 0..1000 scale. For example, 995 is shown as 99%.
-            View.BudgetValueText.text = Mathf.FloorToInt((1f * percent / 1000) * 100) + "%";
+            View.BudgetValueText.text = Mathf.FloorToInt((1f * percent / Constants.PercentValueMax) * 100) + "%";
 
             LeanTween.cancel(View.BudgetGageFrontRT.gameObject);
             // The first value arrives while subscribing, before initialized is set. In that case
             // the gauge snaps to size instead of tweening from zero.
             if (initialized)
-                LeanTween.value(View.BudgetGageFrontRT.gameObject, x => View.BudgetGageFrontRT.sizeDelta = new Vector2(x, View.BudgetGageFrontRT.sizeDelta.y), View.BudgetGageFrontRT.sizeDelta.x, badgetGageMax * (1f * percent / 1000), 0.5f);
+                LeanTween.value(View.BudgetGageFrontRT.gameObject, x => View.BudgetGageFrontRT.sizeDelta = new Vector2(x, View.BudgetGageFrontRT.sizeDelta.y), View.BudgetGageFrontRT.sizeDelta.x, badgetGageMax * (1f * percent / Constants.PercentValueMax), 0.5f);
             else
-                View.BudgetGageFrontRT.sizeDelta = new Vector2(badgetGageMax * (1f * percent / 1000), View.BudgetGageFrontRT.sizeDelta.y);
+                View.BudgetGageFrontRT.sizeDelta = new Vector2(badgetGageMax * (1f * percent / Constants.PercentValueMax), View.BudgetGageFrontRT.sizeDelta.y);
 
             // This is the inverse of the refill formula: remaining seconds = (1000 - percent) / 10
             // * 15. For example, percent 900 gives 150 seconds and percent 0 gives 1500 seconds.
             // Any change to the budget, including spending it, restarts the refill clock from now.
-            Model.RemainingSec.Value = (int)((1000 - percent) * 0.1f * 15);
+            Model.RemainingSec.Value = (int)((Constants.PercentValueMax - percent) * 0.1f * Constants.BudgetRecoverySec);
             Model.CurrentTicks.Value = DateTime.UtcNow.Ticks;
 
-            if (percent >= 1000)
+            if (percent >= Constants.PercentValueMax)
                 View.RecoveryButton.interactable = false;
             else
                 View.RecoveryButton.interactable = true;
@@ -306,12 +305,12 @@ public class MainScene : MonoBehaviour
         {
             LeanTween.cancel(View.TvGageFrontRT.gameObject);
             if (initialized)
-                LeanTween.value(View.TvGageFrontRT.gameObject, x => View.TvGageFrontRT.sizeDelta = new Vector2(x, View.TvGageFrontRT.sizeDelta.y), View.TvGageFrontRT.sizeDelta.x, tvGageMax * (1f * percent / 1000), 0.5f);
+                LeanTween.value(View.TvGageFrontRT.gameObject, x => View.TvGageFrontRT.sizeDelta = new Vector2(x, View.TvGageFrontRT.sizeDelta.y), View.TvGageFrontRT.sizeDelta.x, tvGageMax * (1f * percent / Constants.PercentValueMax), 0.5f);
             else
-                View.TvGageFrontRT.sizeDelta = new Vector2(tvGageMax * (1f * percent / 1000), View.TvGageFrontRT.sizeDelta.y);
+                View.TvGageFrontRT.sizeDelta = new Vector2(tvGageMax * (1f * percent / Constants.PercentValueMax), View.TvGageFrontRT.sizeDelta.y);
 
             // A full TV gauge of 1000 ends the main loop and sends the player to the event page.
-            if (percent >= 1000)
+            if (percent >= Constants.PercentValueMax)
             {
                 talentData.CurrentPage = TalentData.Page.Event;
                 moveToEventScene();
@@ -349,7 +348,7 @@ public class MainScene : MonoBehaviour
         {
             // Manual heart taps are blocked at 50 hearts, which is the same cap used for fever
             // spawning.
-            View.HeartButton.interactable = n < 50;
+            View.HeartButton.interactable = n < Constants.HeartLimit;
         });
     }
 
@@ -374,7 +373,7 @@ public class MainScene : MonoBehaviour
                     {
                         // The budget is refilled when the video closes, whatever the result or
                         // skip state.
-                        Model.BudgetPercent.Value = 1000;
+                        Model.BudgetPercent.Value = Constants.PercentValueMax;
                         GoogleAnalyticsV4.instance.LogEvent("VideoClosed", adConfig.AdName, result.ToString() + "/" + isSkipped.ToString());
 
                         AudioManager.Mute = false;
@@ -470,7 +469,7 @@ public class MainScene : MonoBehaviour
 
         heart.OnTouchOverObservable().Subscribe(h =>
         {
-            var increaseValue = h.IsGold ? 10 : 5;
+            var increaseValue = h.IsGold ? Constants.TvGageIncreaseUnitForGold : Constants.TvGageIncreaseUnit;
             var particlePath = h.IsGold
                 ? "Prefabs/Scenes/MainScene/Particle_HeartFever"
                 : "Prefabs/Scenes/MainScene/Particle_HeartNormal";

@@ -306,7 +306,7 @@ public class RouletteScene : MonoBehaviour
 			if (this.mainScene != null)
 			{
 				// 1000 is the full budget value; item3 adds 500 and caps at 1000.
-				this.mainScene.Model.BudgetPercent.Value = 1000;
+				this.mainScene.Model.BudgetPercent.Value = Constants.PercentValueMax;
 			}
 			GoogleAnalyticsV4.instance.LogEvent("Roulette", "2nd", string.Empty, 0L);
 		};
@@ -320,7 +320,7 @@ public class RouletteScene : MonoBehaviour
 		{
 			if (this.mainScene != null)
 			{
-				this.mainScene.Model.BudgetPercent.Value = Mathf.Min(this.mainScene.Model.BudgetPercent.Value + 500, 1000);
+				this.mainScene.Model.BudgetPercent.Value = Mathf.Min(this.mainScene.Model.BudgetPercent.Value + 500, Constants.PercentValueMax);
 			}
 			GoogleAnalyticsV4.instance.LogEvent("Roulette", "3rd", string.Empty, 0L);
 		};
@@ -383,12 +383,12 @@ public class RouletteScene : MonoBehaviour
 	{
 		var photos = DataSerializer.GetData<Dictionary<string, bool>>(DataKeys.HasPhotosDict.ToString(), new Dictionary<string, bool>());
 		var indexList = new List<int>();
-		for (int i = 1; i <= 6; i++)
+		for (int i = 1; i <= Constants.NumberOfTalents; i++)
 		{
-			for (int j = 1; j <= 2; j++)
+			for (int j = 1; j <= Constants.NumberOfPhoto; j++)
 			{
 				// i and j together give 1 to 12; e.g. i=3, j=2 gives 6.
-				var index = (i - 1) * 2 + j;
+				var index = (i - 1) * Constants.NumberOfPhoto + j;
 				var name = string.Format("photo{0:D3}", index);
 				if (!photos.ContainsKey(name))
 				{
