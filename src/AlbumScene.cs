@@ -127,9 +127,9 @@ public class AlbumScene : MonoBehaviour
 				btn.OnClickAsObservable ()
 					.Subscribe (_ => {
 						DialogScene.Param = new DialogScene.Parameter () {
-							TitleText = "シークレット自撮り",
-							ContentText = "この画像はまだ解放されていません\nルーレットを回すことで入手できます",
-							PositiveButtonText = "ルーレットへ",
+							TitleText = Messages.AlbumSecretPhotoTitle,
+							ContentText = Messages.AlbumSecretPhotoMessage,
+							PositiveButtonText = Messages.AlbumSecretPhotoButtonCaption,
 							DialogHeight = 1230,
 							PositiveButtonAction = () => {
 								// The callback is handed to the roulette and Param cleared so

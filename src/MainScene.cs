@@ -81,7 +81,7 @@ public class MainScene : MonoBehaviour
         {
             AdDialogScene.Param = new AdDialogScene.Parameter()
             {
-                Comment = "私のオススメなんだけど、\nみてくれないかな？",
+                Comment = Messages.AdDialogMessageChangeScene,
             };
             SceneManager.LoadScene(typeof(AdDialogScene).Name, LoadSceneMode.Additive);
             GoogleAnalyticsV4.instance.LogEvent("ShowAd", "ChangeScene");
@@ -174,7 +174,7 @@ public class MainScene : MonoBehaviour
                 tmpWaitTimeForAd = 0;
                 AdDialogScene.Param = new AdDialogScene.Parameter()
                 {
-                    Comment = "予算が回復するまで\n遊んでみたらどうかな？",
+                    Comment = Messages.AdDialogMessageWait,
                 };
                 SceneManager.LoadScene(typeof(AdDialogScene).Name, LoadSceneMode.Additive);
                 GoogleAnalyticsV4.instance.LogEvent("ShowAd", "Interval");
@@ -200,7 +200,7 @@ public class MainScene : MonoBehaviour
         // needs a budget of at least 10.
         View.HeartButton.OnClickAsObservable().Where(_ => Model.BudgetPercent.Value < Constants.BudgetReduceUnit).Subscribe(_ =>
         {
-            showRecoveryDialog("予算がありません");
+            showRecoveryDialog(Messages.BudgetRecoveryEmptyTitle);
         });
 
         // Buffer(2) groups taps in pairs, so one heart is made for every two taps. The budget
@@ -234,7 +234,7 @@ public class MainScene : MonoBehaviour
         });
         View.RecoveryButton.OnClickAsObservable().Subscribe(_ =>
         {
-            showRecoveryDialog("予算回復");
+            showRecoveryDialog(Messages.BudgetRecoveryConfirmTitle);
         });
 
         View.RouletteButton.OnClickAsObservable().Subscribe(_ =>
@@ -364,8 +364,8 @@ public class MainScene : MonoBehaviour
             DialogScene.Param = new DialogScene.Parameter()
             {
                 TitleText = title,
-                ContentText = "動画をみることで\n予算が全回復します",
-                PositiveButtonText = "回復する",
+                ContentText = Messages.BudgetRecoveryConfirmMessage,
+                PositiveButtonText = Messages.BudgetRecoveryConfirmButtonCaption,
                 DialogHeight = 1230,
                 PositiveButtonAction = () =>
                 {
@@ -398,8 +398,8 @@ public class MainScene : MonoBehaviour
         {
             DialogScene.Param = new DialogScene.Parameter()
             {
-                TitleText = "動画が再生できません",
-                ContentText = "ネットワークに接続されて\nいるかをご確認ください\n接続されている場合、\n時間をおいてお試しください",
+                TitleText = Messages.ShowMovieErrorTitle,
+                ContentText = Messages.ShowMovieErrorMessage,
                 DialogHeight = 1160,
                 Callback = () => stopTimer = false,
             };

@@ -73,9 +73,9 @@ public static class ReviewManager
 	private static void showReviewDialog (ReviewStatus reviewStatus, System.Action callback)
 	{
 		DialogScene.Param = new DialogScene.Parameter () {
-			TitleText = "レビューのお願い",
-			ContentText = "今後も良いアプリをお届けするため、\nレビューにご協力ください。\n5つ星をつけて頂いた方には、\nフィーバーチケット1枚プレゼント！",
-			PositiveButtonText = "評価する",
+			TitleText = Messages.ReviewDialogTitle,
+			ContentText = Messages.ReviewDialogMessage,
+			PositiveButtonText = Messages.ReviewDialogButtonCaption,
 			DialogHeight = 1400,
 			PositiveButtonAction = () => {
 				// The ticket is granted on tapping, before the store opens; nothing checks the
@@ -106,8 +106,8 @@ public static class ReviewManager
 	private static void showGainIncentive ()
 	{
 		DialogScene.Param = new DialogScene.Parameter () {
-			TitleText = "チケットプレゼント",
-			ContentText = "フィーバーチケットが\n1枚追加されました",
+			TitleText = Messages.ReviewIncentiveDialogTitle,
+			ContentText = Messages.ReviewIncentiveDialogMessage,
 			DialogHeight = 1000,
 		};
 		SceneManager.LoadScene (typeof(DialogScene).Name, LoadSceneMode.Additive);

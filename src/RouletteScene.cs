@@ -108,8 +108,8 @@ public class RouletteScene : MonoBehaviour
 				{
 					DialogScene.Param = new DialogScene.Parameter()
 					{
-						TitleText = "動画が再生できません",
-						ContentText = "ネットワークに接続されて\nいるかをご確認ください\n接続されている場合、\n時間をおいてお試しください",
+						TitleText = Messages.ShowMovieErrorTitle,
+						ContentText = Messages.ShowMovieErrorMessage,
 						DialogHeight = 1160f,
 					};
 					SceneManager.LoadScene(typeof(DialogScene).Name, LoadSceneMode.Additive);
@@ -230,7 +230,7 @@ public class RouletteScene : MonoBehaviour
 		var r = this.selectPhoto();
 		if (r > -1)
 		{
-			var resultText = string.Format("No.{0:D2} がアルバムに追加されました", r);
+			var resultText = string.Format(Messages.RoulettePhotoMessage, r);
 			var photoName = string.Format("photo{0:D3}", r);
 
 			item1 = new RouletteItem("effect_1st", resultText);
@@ -277,7 +277,7 @@ public class RouletteScene : MonoBehaviour
 		}
 		else
 		{
-			item1 = new RouletteItem("effect_1st", "フィーバーチケットを手に入れました");
+			item1 = new RouletteItem("effect_1st", Messages.RouletteTicketMessage);
 			item1.StartAction = () =>
 			{
 				this.addTicket();
@@ -300,7 +300,7 @@ public class RouletteScene : MonoBehaviour
 			};
 		}
 		
-		var item2 = new RouletteItem("effect_2nd", "予算が全回復しました");
+		var item2 = new RouletteItem("effect_2nd", Messages.RouletteRecoveryFullMessage);
 		item2.StartAction = () =>
 		{
 			if (this.mainScene != null)
@@ -315,7 +315,7 @@ public class RouletteScene : MonoBehaviour
 			AudioManager.PlaySE(new AssetBundleManager.AssetBundleNameSet("ui_roulette", "se_hit_roulette"));
 		};
 
-		var item3 = new RouletteItem("effect_3rd", "予算が50％回復しました");
+		var item3 = new RouletteItem("effect_3rd", Messages.RouletteRecoveryHalfMessage);
 		item3.StartAction = () =>
 		{
 			if (this.mainScene != null)
