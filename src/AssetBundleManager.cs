@@ -27,26 +27,26 @@ public static class AssetBundleManager
 		/// </summary>
 		public static void Create(string assetBundleName, System.Action onComplete = null)
 		{
-			if (AssetBundleManager.IsLoaded(assetBundleName))
+			if (IsLoaded(assetBundleName))
 			{
 				if (onComplete != null)
 				{
 					onComplete();
 				}
 			}
-			else if (AssetBundleManager.isLoading(assetBundleName))
+			else if (isLoading(assetBundleName))
 			{
-				AssetBundleManager.assetBundleLoadingDict[assetBundleName].AddOnCompleteAction(onComplete);
+				assetBundleLoadingDict[assetBundleName].AddOnCompleteAction(onComplete);
 			}
 			else
 			{
 				GameObject gameObject = new GameObject("~AssetBundleLoader-" + assetBundleName);
-				AssetBundleManager.AssetBundleLoader assetBundleLoader = gameObject.AddComponent<AssetBundleManager.AssetBundleLoader>();
+				AssetBundleLoader assetBundleLoader = gameObject.AddComponent<AssetBundleLoader>();
 				assetBundleLoader.assetBundleName = assetBundleName;
 				assetBundleLoader.AddOnCompleteAction(onComplete);
 				// Registered before Start runs, so calls in the same frame find it through
 				// isLoading.
-				AssetBundleManager.assetBundleLoadingDict[assetBundleName] = assetBundleLoader;
+				assetBundleLoadingDict[assetBundleName] = assetBundleLoader;
 			}
 		}
 
@@ -60,12 +60,12 @@ public static class AssetBundleManager
 		{
 			// Kept across scene loads so a download is not cut off by LoadingScene switching
 			// scenes.
-			Object.DontDestroyOnLoad(base.gameObject);
+			Object.DontDestroyOnLoad(gameObject);
 		}
 
 		private void Start()
 		{
-			base.StartCoroutine(loadAssetBundle());
+			StartCoroutine(loadAssetBundle());
 		}
 
 		private IEnumerator loadAssetBundle()
@@ -89,7 +89,7 @@ public static class AssetBundleManager
 
 				if (string.IsNullOrEmpty(www.error))
 				{
-					AssetBundleManager.assetBundleDict[this.assetBundleName] = www.assetBundle;
+					assetBundleDict[this.assetBundleName] = www.assetBundle;
 					break;
 				}
 				else
@@ -101,12 +101,12 @@ public static class AssetBundleManager
 
 			// Removed from the loading table before callbacks run, so a callback that asks
 			// IsLoaded already sees true.
-			AssetBundleManager.assetBundleLoadingDict.Remove(this.assetBundleName);
+			assetBundleLoadingDict.Remove(this.assetBundleName);
 			this.onCompleteList.ForEach(delegate(System.Action action)
 			{
 				action();
 			});
-			Object.Destroy(base.gameObject);
+			Object.Destroy(gameObject);
 		}
 	}
 
@@ -131,11 +131,11 @@ public static class AssetBundleManager
 			{
 				return false;
 			}
-			if (!(obj is AssetBundleManager.AssetBundleNameSet))
+			if (!(obj is AssetBundleNameSet))
 			{
 				return false;
 			}
-			AssetBundleManager.AssetBundleNameSet assetBundleNameSet = (AssetBundleManager.AssetBundleNameSet)obj;
+			AssetBundleNameSet assetBundleNameSet = (AssetBundleNameSet)obj;
 			return this.AssetBundleName == assetBundleNameSet.AssetBundleName && this.AssetName == assetBundleNameSet.AssetName;
 		}
 
@@ -147,7 +147,7 @@ public static class AssetBundleManager
 
 	public static void StartLoad(string assetBundleName, System.Action onComplete = null)
 	{
-		AssetBundleManager.AssetBundleLoader.Create(assetBundleName, onComplete);
+		AssetBundleLoader.Create(assetBundleName, onComplete);
 	}
 
 	/// <summary>
@@ -158,18 +158,14 @@ public static class AssetBundleManager
 	public static void StartLoad(string[] assetBundleNames, System.Action onComplete = null)
 	{
 		int loadingCounter = 0;
-		string[] assetBundleNames2 = assetBundleNames;
-		for (int i = 0; i < assetBundleNames2.Length; i++)
+		for (int i = 0; i < assetBundleNames.Length; i++)
 		{
-			string assetBundleName = assetBundleNames2[i];
-			if (!AssetBundleManager.IsLoaded(new string[]
+			string assetBundleName = assetBundleNames[i];
+			if (!IsLoaded(assetBundleName))
 			{
-				assetBundleName
-			}))
-			{
-				if (AssetBundleManager.isLoading(assetBundleName))
+				if (isLoading(assetBundleName))
 				{
-					AssetBundleManager.assetBundleLoadingDict[assetBundleName].AddOnCompleteAction(delegate
+					assetBundleLoadingDict[assetBundleName].AddOnCompleteAction(delegate
 					{
 						loadingCounter--;
 						if (loadingCounter == 0 && onComplete != null)
@@ -180,7 +176,7 @@ public static class AssetBundleManager
 				}
 				else
 				{
-					AssetBundleManager.AssetBundleLoader.Create(assetBundleName, delegate
+					AssetBundleLoader.Create(assetBundleName, delegate
 					{
 						loadingCounter--;
 						if (loadingCounter == 0 && onComplete != null)
@@ -200,30 +196,27 @@ public static class AssetBundleManager
 
 	public static bool IsLoaded(params string[] assetBundleNames)
 	{
-		return assetBundleNames.All((string ab) => (AssetBundleManager.assetBundleDict.ContainsKey(ab) && AssetBundleManager.assetBundleDict[ab] != null));
+		return assetBundleNames.All((string ab) => (assetBundleDict.ContainsKey(ab) && assetBundleDict[ab] != null));
 	}
 
 	private static bool isLoading(string assetBundleName)
 	{
-		return AssetBundleManager.assetBundleLoadingDict.ContainsKey(assetBundleName);
+		return assetBundleLoadingDict.ContainsKey(assetBundleName);
 	}
 
 	public static T LoadAsset<T>(string assetBundleName, string assetName) where T : Object
 	{
-		if (!AssetBundleManager.IsLoaded(new string[]
-		{
-			assetBundleName
-		}))
+		if (!IsLoaded(assetBundleName))
 		{
 			// Returns null when the bundle is not loaded yet instead of starting a load.
-			return (T)((object)null);
+			return null;
 		}
-		return (T)((object)AssetBundleManager.assetBundleDict[assetBundleName].LoadAsset(assetName));
+		return (T)assetBundleDict[assetBundleName].LoadAsset(assetName);
 	}
 
-	public static T LoadAsset<T>(AssetBundleManager.AssetBundleNameSet assetBundleNameSet) where T : Object
+	public static T LoadAsset<T>(AssetBundleNameSet assetBundleNameSet) where T : Object
 	{
-		return AssetBundleManager.LoadAsset<T>(assetBundleNameSet.AssetBundleName, assetBundleNameSet.AssetName);
+		return LoadAsset<T>(assetBundleNameSet.AssetBundleName, assetBundleNameSet.AssetName);
 	}
 
 	/// <summary>
@@ -232,14 +225,10 @@ public static class AssetBundleManager
 	/// </summary>
 	public static bool CheckLoaded(System.Type returnScene, params string[] assetBundleNames)
 	{
-		string[] array = assetBundleNames;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < assetBundleNames.Length; i++)
 		{
-			string assetBundleName = array[i];
-			if (!AssetBundleManager.IsLoaded(new string[]
-			{
-				assetBundleName
-			}))
+			string assetBundleName = assetBundleNames[i];
+			if (!IsLoaded(assetBundleName))
 			{
 				LoadingScene.Param = new LoadingScene.Parameter
 				{

@@ -109,7 +109,7 @@ public class PurchaseDialogScene : MonoBehaviour
 				continue;
 			}
 
-			var g = GameObject.Instantiate(tickeRowPrefab) as GameObject;
+			var g = GameObject.Instantiate(tickeRowPrefab);
 			var rt = g.GetComponent<RectTransform>();
 			rt.SetParent(View.ItemListRT);
 			rt.localScale = Vector3.one;

@@ -8,12 +8,11 @@ public class ScriptData
 	/// Looks up the script named page in lower case plus a two-digit number, e.g. Event page number
 	/// 3 gives "event03"; returns null when no asset has that name.
 	/// </summary>
-	protected static UnityEngine.TextAsset loadTextAsset(string talentId)
+	protected static TextAsset loadTextAsset(string talentId)
 	{
 		TalentData data = TalentData.GetData(talentId);
 		TextAsset[] array = loadTextAssets(talentId);
-		TextAsset textAsset = array.Where((TextAsset ta) => ta.name == data.CurrentPage.ToString().ToLower() + string.Format("{0:D2}", data.CurrentNumber)).FirstOrDefault();
-		return textAsset;
+		return array.Where((TextAsset ta) => ta.name == data.CurrentPage.ToString().ToLower() + string.Format("{0:D2}", data.CurrentNumber)).FirstOrDefault();
 	}
 
 	/// <summary>
@@ -31,7 +30,7 @@ public class ScriptData
 		{
 			ret =
 				Resources.LoadAll(key, typeof(TextAsset)).
-				ToList().Select(o => (TextAsset)o).ToArray();
+				Select(o => (TextAsset)o).ToArray();
 			textAssetsDict.Add(key, ret);
 		}
 		else

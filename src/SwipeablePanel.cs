@@ -45,7 +45,7 @@ public class SwipeablePanel : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
 
     void Start()
     {
-        swipeGroup = GetComponent<RectTransform>() as RectTransform;
+        swipeGroup = GetComponent<RectTransform>();
         initSwipeComponents();
 
         canvasSize = swipeGroup.rect.size;
