@@ -55,7 +55,7 @@ public class LoadingScene : MonoBehaviour {
 
     // talent01 always uses the built-in sprite, as does any talent whose mini bundle is not loaded
     // yet.
-    if (talent == "talent01" || !AssetBundleManager.IsLoaded("talent_mini")) {
+    if (talent == Constants.DefaultTalentId || !AssetBundleManager.IsLoaded("talent_mini")) {
       View.TalentMiniImage.sprite = Resources.Load<Sprite>("TalentMini/talent01");
     } else {
       View.TalentMiniAssetBundleImage.SetImage ("talent_mini", talent);

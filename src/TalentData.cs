@@ -222,7 +222,7 @@ public class TalentData
 	{
 		if (talentId == null)
 		{
-			talentId = ( DataSerializer.GetData<string>( DataKeys.CurrentTalentId.ToString() , "talent01") );
+			talentId = ( DataSerializer.GetData<string>( DataKeys.CurrentTalentId.ToString() , Constants.DefaultTalentId) );
 		}
 		TalentData ret = null;
 		Dictionary<string,TalentData> dict = getTalentDataDict();

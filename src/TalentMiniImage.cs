@@ -16,7 +16,7 @@ public class TalentMiniImage : MonoBehaviour {
         
         // talent01 is loaded from Resources. Other ids come from the "talent_mini" bundle. If the
         // texture is missing, defaultSprite stays null and nothing is drawn.
-        if (talentData.Id == "talent01")
+        if (talentData.Id == Constants.DefaultTalentId)
         {
             defaultSprite = Resources.Load<Sprite>("TalentMini/" + talentData.Id);
         }
