@@ -26,7 +26,7 @@ public class MainScene : MonoBehaviour
 
     bool initialized = false;
 
-    float badgetGageMax;
+    float budgetGageMax;
     float tvGageMax;
     bool stopTimer = false;
 
@@ -110,7 +110,7 @@ public class MainScene : MonoBehaviour
 
     void registerTriggers()
     {
-        badgetGageMax = View.BudgetGageFrontRT.sizeDelta.x;
+        budgetGageMax = View.BudgetGageFrontRT.sizeDelta.x;
         tvGageMax = View.TvGageFrontRT.sizeDelta.x;
         View.TvGageFrontRT.sizeDelta = new Vector2(0, View.TvGageFrontRT.sizeDelta.y);
 
@@ -284,9 +284,9 @@ public class MainScene : MonoBehaviour
             // The first value arrives while subscribing, before initialized is set. In that case
             // the gauge snaps to size instead of tweening from zero.
             if (initialized)
-                LeanTween.value(View.BudgetGageFrontRT.gameObject, x => View.BudgetGageFrontRT.sizeDelta = new Vector2(x, View.BudgetGageFrontRT.sizeDelta.y), View.BudgetGageFrontRT.sizeDelta.x, badgetGageMax * (1f * percent / Constants.PercentValueMax), 0.5f);
+                LeanTween.value(View.BudgetGageFrontRT.gameObject, x => View.BudgetGageFrontRT.sizeDelta = new Vector2(x, View.BudgetGageFrontRT.sizeDelta.y), View.BudgetGageFrontRT.sizeDelta.x, budgetGageMax * (1f * percent / Constants.PercentValueMax), 0.5f);
             else
-                View.BudgetGageFrontRT.sizeDelta = new Vector2(badgetGageMax * (1f * percent / Constants.PercentValueMax), View.BudgetGageFrontRT.sizeDelta.y);
+                View.BudgetGageFrontRT.sizeDelta = new Vector2(budgetGageMax * (1f * percent / Constants.PercentValueMax), View.BudgetGageFrontRT.sizeDelta.y);
 
             // This is the inverse of the refill formula: remaining seconds = (1000 - percent) / 10
             // * 15. For example, percent 900 gives 150 seconds and percent 0 gives 1500 seconds.

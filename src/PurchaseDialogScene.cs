@@ -90,8 +90,8 @@ public class PurchaseDialogScene : MonoBehaviour
 
 	private void initItemList()
 	{
-		var tickeRowPrefab = Resources.Load<GameObject>("Prefabs/Scenes/PurchaseDialogScene/TicketRow");
-		var ticketRowHeight = tickeRowPrefab.GetComponent<RectTransform>().sizeDelta.y;
+		var ticketRowPrefab = Resources.Load<GameObject>("Prefabs/Scenes/PurchaseDialogScene/TicketRow");
+		var ticketRowHeight = ticketRowPrefab.GetComponent<RectTransform>().sizeDelta.y;
 
 		float currentY = 0;
 		var itemCount = 0;
@@ -109,7 +109,7 @@ public class PurchaseDialogScene : MonoBehaviour
 				continue;
 			}
 
-			var g = GameObject.Instantiate(tickeRowPrefab);
+			var g = GameObject.Instantiate(ticketRowPrefab);
 			var rt = g.GetComponent<RectTransform>();
 			rt.SetParent(View.ItemListRT);
 			rt.localScale = Vector3.one;
@@ -120,7 +120,7 @@ public class PurchaseDialogScene : MonoBehaviour
 			pos.y = currentY;
 			rt.anchoredPosition = pos;
 
-			var pI = g.GetComponent<PurchaceItem>();
+			var purchaceItem = g.GetComponent<PurchaceItem>();
 			var productId = item.ProductId;
 			var productName = item.ProductName;
 			var hasDC = false;
@@ -131,7 +131,7 @@ public class PurchaseDialogScene : MonoBehaviour
 				productId = item.DCProductId;
 				hasDC = true;
 			}
-			pI.Init(productId, productName, item.Number, hasDC);
+			purchaceItem.Init(productId, productName, item.Number, hasDC);
 			// Rows are stacked downward with a 2-unit gap; e.g. with a 200-high prefab, rows sit
 			// at 0, -202, -404.
 			currentY -= ticketRowHeight + 2;

@@ -153,7 +153,7 @@ public class RouletteScene : MonoBehaviour
 		var refPosition = new Vector2(this.View.PanelRT.rect.width, 0);
 		this.View.StartImageRT.anchoredPosition = refPosition;
 
-		var rouretteRT = this.View.RouretteImage.GetComponent<RectTransform>();
+		var rouletteRT = this.View.RouretteImage.GetComponent<RectTransform>();
 		var rouletteItems = this.getRouletteItems();
 		// The result is chosen before spinning, and its StartAction applies the reward
 		// immediately, so it is granted even if the scene closes before the spin ends.
@@ -162,7 +162,7 @@ public class RouletteScene : MonoBehaviour
 
 		// Each of the 8 slots spans 45 degrees, and the target is the centre of the chosen slot
 		// relative to the current angle; e.g. idx 2 from 0 degrees gives 112.5 - 360 = -247.5.
-		var rotateTo = 45f * (idx + 0.5f) - 360f - rouretteRT.rotation.eulerAngles.z;
+		var rotateTo = 45f * (idx + 0.5f) - 360f - rouletteRT.rotation.eulerAngles.z;
 
 		this.View.EventSystem.enabled = false;
 		LeanTween.moveX(this.View.StartImageRT, refPosition.x * -1, 1.5f)
@@ -172,11 +172,11 @@ public class RouletteScene : MonoBehaviour
 					this.View.StartImageRT.anchoredPosition = Vector2.zero;
 					// The first rotate is a spin-up, and the second adds two more full turns and
 					// lands on the slot, taking longer for larger offsets.
-					LeanTween.rotate(rouretteRT, -1440f, 2f)
+					LeanTween.rotate(rouletteRT, -1440f, 2f)
 						.setEase(LeanTweenType.easeInQuart)
 						.setOnComplete(() =>
 							{
-								LeanTween.rotate(rouretteRT, -2880f + rotateTo, 4 + Mathf.Abs(rotateTo / 360f) * 0.5f)
+								LeanTween.rotate(rouletteRT, -2880f + rotateTo, 4 + Mathf.Abs(rotateTo / 360f) * 0.5f)
 									.setEase(LeanTweenType.easeOutQuart)
 										.setOnComplete(() =>
 											{

@@ -86,11 +86,11 @@ public class ScrollableGridComponentsView : MonoBehaviour
 	public void InitComponents ()
 	{
 		Vector2 compSize = ComponentPrefab.GetComponent<RectTransform> ().sizeDelta;
-		float viewWitdh = rectTransform.rect.width;
+		float viewWidth = rectTransform.rect.width;
 		// Columns and gaps share the free width equally: gaps = columns + 1. Example: width 1000,
 		// margins 0, comp 300, 3 columns gives (1000 - 900) / 4 = 25.
 		float levelSpace = (
-			(viewWitdh - Margin.Left - Margin.Right - compSize.x * NumberOfColumnPerRow) / (NumberOfColumnPerRow + 1)
+			(viewWidth - Margin.Left - Margin.Right - compSize.x * NumberOfColumnPerRow) / (NumberOfColumnPerRow + 1)
 		);
 		float nextX = levelSpace + Margin.Left;
 		float nextY = levelSpace + Margin.Top;

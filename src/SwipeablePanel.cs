@@ -487,22 +487,22 @@ public class SwipeablePanel : MonoBehaviour, IBeginDragHandler, IDragHandler, IE
     /// <summary>
     /// よりゆっくりと変化していく速度のイージング関数です
     /// </summary>
-    /// <param name="curretTime">経過時間</param>
+    /// <param name="currentTime">経過時間</param>
     /// <param name="start">始点</param>
     /// <param name="end">終点</param>
     /// <param name="duration">何秒で始点から終点にいくか</param>
-    Vector2 easeOutCubic(float curretTime, Vector2 start, Vector2 end, float duration)
+    Vector2 easeOutCubic(float currentTime, Vector2 start, Vector2 end, float duration)
     {
-        curretTime = curretTime / duration; // 経過時間 を 移動が完了するまでにかかる時間 で割る
+        currentTime = currentTime / duration; // 経過時間 を 移動が完了するまでにかかる時間 で割る
         // Maps t into [-1, 0], so t³ + 1 rises from 0 to 1. At half the duration it is 0.875,
         // meaning 87.5 % of the distance is covered.
-        curretTime--;
-        return (end - start) * (curretTime * curretTime * curretTime + 1) + start;
+        currentTime--;
+        return (end - start) * (currentTime * currentTime * currentTime + 1) + start;
     }
-    float easeOutCubic(float curretTime, float start, float end, float duration)
+    float easeOutCubic(float currentTime, float start, float end, float duration)
     {
-        curretTime = curretTime / duration; // 経過時間 を 移動が完了するまでにかかる時間 で割る
-        curretTime--;
-        return (end - start) * (curretTime * curretTime * curretTime + 1) + start;
+        currentTime = currentTime / duration; // 経過時間 を 移動が完了するまでにかかる時間 で割る
+        currentTime--;
+        return (end - start) * (currentTime * currentTime * currentTime + 1) + start;
     }
 }
