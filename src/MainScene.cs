@@ -203,8 +203,8 @@ public class MainScene : MonoBehaviour
             showRecoveryDialog(Messages.BudgetRecoveryEmptyTitle);
         });
 
-        // Buffer(2) groups taps in pairs, so one heart is made for every two taps. The budget
-        // check is made when the second tap of the pair arrives.
+        // Buffering HeartTapBuffer (2) taps groups them in pairs, so one heart is made for every two
+        // taps. The budget check is made when the second tap of the pair arrives.
         View.HeartButton.OnClickAsObservable()
             .Buffer(Constants.HeartTapBuffer)
             .Where(_ => Model.BudgetPercent.Value >= Constants.BudgetReduceUnit)
